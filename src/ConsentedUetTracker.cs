@@ -9,11 +9,11 @@ namespace QuareFen.UetAnalytics;
 /// </summary>
 public sealed class ConsentedUetTracker : IUetTracker
 {
+    private readonly IUetTracker tracker;
     /// <summary>
     /// Consent is asked for again on each call instead of cached, so the delegate must be cheap and
     /// callable from any thread that tracks.
     /// </summary>
-    private readonly IUetTracker tracker;
     private readonly Func<bool> isConsented;
 
     public ConsentedUetTracker(IUetTracker tracker, Func<bool> isConsented)

@@ -69,14 +69,14 @@ public static class UetConversionFactory
             label = label is null ? inApp : $"{label} | {inApp}";
 
         // Marks the event as a trial in the label.
+        // A trial with no plan or in-app name gets the bare label "(trial)"; otherwise the suffix
+        // is appended, e.g. "Pro | Monthly (trial)".
         if (isTrial)
             label = string.IsNullOrWhiteSpace(label) ? TrialLabelSuffix.Trim() : label + TrialLabelSuffix;
 
         // A trial records no money.
         var revenue = isTrial ? 0d : priceMicros / MicrosPerCurrencyUnit;
 
-        // A trial with no plan or in-app name gets the bare label "(trial)"; otherwise the suffix
-        // is appended, e.g. "Pro | Monthly (trial)".
         return new UetConversion(action, label, revenue, currencyCode);
     }
 }
